@@ -1,0 +1,15 @@
+using DG.Tweening;
+using mProj;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace garmeLin
+{
+    /// <summary>
+    /// Holds no fields or methods, so adding it changes no behaviour.
+    /// </summary>
+    public class ABOpenOrCloseEvent : MonoBehaviour
+    {
+    }
+
+}
