@@ -1,7 +1,6 @@
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using garmeLin;
-using mProj;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

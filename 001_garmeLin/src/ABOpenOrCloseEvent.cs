@@ -1,5 +1,4 @@
 using DG.Tweening;
-using mProj;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -46,6 +46,7 @@ namespace garmeLin
                 }
 
                 Application.targetFrameRate = 30;   //锁定程序运行帧率
+                Application.lowMemory += Application_lowMemory;
 
                 MonoSingleton<AudioManager>.Instance.Init();    // 初始化播放单例
 

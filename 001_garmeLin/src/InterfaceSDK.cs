@@ -11,7 +11,9 @@ public class InterfaceSDK : MonoBehaviour {
     /// run first.
     /// </summary>
     private ShareSDK _ShareSDK;
+    [SerializeField]
     private Text _Userinfotext;
+    [SerializeField]
     private Text _Userinfotexta;
     // Use this for initialization
     private void Start()

@@ -142,6 +142,7 @@ namespace garmeLin
         /// </summary>
         void DoTwenLocalPosX(float x)
         {
+            m_Sequence = DOTween.Sequence();
             m_Sequence.Join(rT.DOLocalMoveX(-x, MoveTime).OnComplete(() =>
             {
                 m_ScrollRect.vertical = true;

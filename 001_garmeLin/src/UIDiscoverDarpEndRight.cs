@@ -132,6 +132,7 @@ namespace garmeLin
 
         void DoTwenLocalPosX(float x)
         {
+            m_Sequence = DOTween.Sequence();
             m_Sequence.Join(rT.DOLocalMoveX(-x, MoveTime).OnComplete(() =>
             {
                 m_ScrollRect.vertical = true;

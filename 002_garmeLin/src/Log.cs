@@ -18,7 +18,7 @@ namespace garmeLin
 		/// arguments, unless APP_DEBUG is defined where the call is compiled.
 		/// </summary>
 		[Conditional("APP_DEBUG")]
-		public static void Info(object message, int loglevel = 0)
+		public static void I(object message, int loglevel = 0)
 		{
 			IC(message, loglevel);
 		}
@@ -41,7 +41,7 @@ namespace garmeLin
 		}
 
 		[Conditional("APP_DEBUG")]
-		public static void Warn(object message)
+		public static void W(object message)
 		{
 			Debug.LogWarning(message);
 		}

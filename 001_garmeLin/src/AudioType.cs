@@ -1,0 +1,8 @@
+namespace garmeLin
+{
+    //音效类型
+    public enum AudioType
+    {
+        OnClick
+    }
+}

@@ -1,0 +1,12 @@
+namespace garmeLin
+{
+    //按钮行为类型
+    public enum BehaviorModuleType
+    {
+        ShowImage,
+        PlayAudioClip,
+        PlayVideo,
+        OpenUrl,
+        Close
+    }
+}
