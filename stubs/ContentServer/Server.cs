@@ -40,6 +40,7 @@ namespace ContentServer
             }
             Url = "http://127.0.0.1:" + port;
             listener.Prefixes.Add(Url + "/");
+            listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             _ = Loop();
         }

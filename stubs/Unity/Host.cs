@@ -31,8 +31,14 @@ namespace UnityEngine
             while ((line = input.ReadLine()) != null && Execute(line)) { }
         }
 
-        /// <summary>Runs one command line; false on quit.</summary>
+        /// <summary>Runs one command line; false on quit. An exception in the app is logged, as Unity does.</summary>
         public static bool Execute(string line)
+        {
+            try { return Command(line); }
+            catch (Exception e) { Debug.LogException(e); return true; }
+        }
+
+        static bool Command(string line)
         {
             var a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (a.Length == 0 || a[0].StartsWith("#")) return true;
