@@ -83,7 +83,7 @@ public sealed class Content
         System.IO.File.WriteAllBytes(Path.Combine(Dir, "databases", name + ".zip"), Zip((name + ".xml", Encoding.UTF8.GetBytes(xml)), (name + ".dat", new byte[] { 1, 2, 3 })));
     }
 
-    public static byte[] Png(int w = 4, int h = 4) => new Texture2D(w, h).EncodeToPNG();
+    public static byte[] Png(int w = 4, int h = 4) => SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(w, h)).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray();
 
     public static byte[] Zip(params (string name, byte[] data)[] entries)
     {

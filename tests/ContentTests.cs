@@ -1,6 +1,8 @@
 // The components that content packages carry, inside content that the AR scene loaded, and the
 // gestures on the AR root.
+using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using garmeLin;
 using UnityEngine;
 using UnityEngine.Video;
@@ -38,8 +40,9 @@ public class ContentTests
         Obj("Switch", Btn("\"btnType\":\"SwitchOpenClose\",\"swtichObjType\":\"Two\",\"OneObj\":\"Open/One\",\"TwoObj\":\"Open/Two\",\"ToggleAction\":[" +
             Call("Open/Sprites2", "ABToggle", "SetButtonToggleSprite", "1") + "," + Call("Open/Meshes", "ABToggle", "SetButtonToggleSprite", "0") + "]")),
         Obj("Tint", Btn("\"btnTransition\":\"ColorTint\"") + ",{\"type\":\"SpriteRenderer\"}"),
+        Obj("Screen", ""),
         Obj("Video", "{\"type\":\"garmeLin.AwakeVideoPlay\",\"fields\":{\"VideoName\":\"clip.mp4\"}}",
-            Obj("Close", "{\"type\":\"garmeLin.CloseVideoBtn\",\"fields\":{\"CloseTargetObj\":\"Open/Video\"}},{\"type\":\"BoxCollider\"}")),
+            Obj("Close", "{\"type\":\"garmeLin.CloseVideoBtn\",\"fields\":{\"CloseTargetObj\":\"Open/Screen\"}},{\"type\":\"BoxCollider\"}")),
         Obj("Common", "{\"type\":\"ABCommon\"}"),
         Obj("HideUI", Btn("\"btnType\":\"SwitchOpenClose\",\"ToggleAction\":[" + Call("Open/Common", "ABCommon", "HideAllUI") + "]")),
         Obj("ShowUI", Btn("\"btnType\":\"SwitchOpenClose\",\"ToggleAction\":[" + Call("Open/Common", "ABCommon", "ShowAllUI") + "]")),
@@ -88,36 +91,34 @@ public class ContentTests
         Assert.Contains("open: https://example.com/page", app.Do("click " + Open + "Url"));
         Assert.Contains("open: https://example.com/link", app.Do("click " + Open + "Link"));
 
-        var music = Get<AudioSource>(app, "Music");
+        float Music() { var m = Regex.Match(app.Screen, @"Music \[audio Music playing ([\d.]+)s\]"); return m.Success ? float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : -1; }
         app.Do("click " + Open + "Audio", "wait 0.1");
-        Assert.True(music.isPlaying);
+        var played = Music();
+        Assert.True(played > 0);
         app.Do("click " + Open + "Audio");
-        Assert.False(music.isPlaying);
-        Assert.True(music.time > 0);
-        var paused = music.time;
+        Assert.Equal(-1, Music());
         app.Do("click " + Open + "Audio");
-        Assert.True(music.isPlaying && music.time > paused);
+        Assert.True(Music() > played);
         foreach (var (type, playing) in new[] { (AudioPlayType.RePlay, true), (AudioPlayType.Stop, false), (AudioPlayType.Stop, true) })
         {
             Get<ABButton>(app, "Audio").audioPlayType = type;
             app.Do("click " + Open + "Audio");
-            Assert.Equal(playing, music.isPlaying);
-            Assert.True(music.time < 0.05f);
+            Assert.Equal(playing, Music() is > 0 and < 0.05f);
         }
 
         var pool = app.Find("PoolManager").transform;
         int idle = pool.childCount;
         app.Do("click " + Open + "Clip");
-        Assert.Contains("[audio Music playing]", app.Screen);
+        Assert.Contains("AudioSource [audio Music playing", app.Screen);
         app.Do("wait 0.3");
-        Assert.DoesNotContain("[audio Music playing]", app.Screen.Split('\n').Where(l => !l.Contains("Music [")).Aggregate("", (x, y) => x + y));
+        Assert.DoesNotContain("AudioSource [audio", app.Screen);
         Assert.Equal(idle, pool.childCount);
 
-        bool played = false;
+        bool clicked = false;
         var button = new GameObject("B").AddComponent<UnityEngine.UI.Button>();
-        button.onClick.AddListenerAudio(() => played = app.Screen.Contains("[audio OnClick playing]"));
+        button.onClick.AddListenerAudio(() => clicked = app.Screen.Contains("[audio OnClick playing"));
         button.onClick.Invoke();
-        Assert.True(played);
+        Assert.True(clicked);
     }
 
     [Fact]
@@ -128,7 +129,7 @@ public class ContentTests
         var button = Get<ABButton>(app, "Anim");
         app.Do("click " + Open + "Anim", "wait 0.4");
         Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Spin"));
-        Assert.True(Get<AudioSource>(app, "Music").isPlaying);
+        Assert.Contains("Music [audio Music playing", app.Screen);
         app.Do("wait 0.3");
         Assert.Equal(0f, anim.speed);
         var stopped = anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
@@ -183,12 +184,10 @@ public class ContentTests
     public void VideoPlaysFromThePackageAndItsCloseButtonStopsIt()
     {
         using var app = Start();
-        var video = Get<VideoPlayer>(app, "Video");
-        Assert.True(video.isPlaying);
-        Assert.Equal("file:///" + AppConst.Cache_Video_Path + "Gamma/clip.mp4", video.url);
+        Assert.Contains("[video file:///" + AppConst.Cache_Video_Path + "Gamma/clip.mp4 playing]", app.Screen);
         app.Do("click " + Open + "Video/Close");
-        Assert.False(video.isPlaying);
-        Assert.False(app.Shown(Open + "Video"));
+        Assert.Contains("clip.mp4 stopped]", app.Screen);
+        Assert.False(app.Shown(Open + "Screen"));
     }
 
     [Fact]

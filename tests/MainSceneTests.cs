@@ -75,9 +75,9 @@ public class MainSceneTests
             app.Do("click " + Normal + "UIMePanel/m_ClearCacheBtn", "click " + PopUp + "UIClearCachePanel/" + close);
             Assert.Null(app.Find(PopUp + "UIClearCachePanel"));
         }
-        Assert.True(PlayerPrefs.HasKey("kept") && File.Exists(image));
+        Assert.True(PlayerPrefs.GetString("kept") == "1" && File.Exists(image));
         app.Do("click " + Normal + "UIMePanel/m_ClearCacheBtn", "click " + PopUp + "UIClearCachePanel/enterBtn");
-        Assert.False(PlayerPrefs.HasKey("kept") || File.Exists(image));
+        Assert.False(PlayerPrefs.GetString("kept") == "1" || File.Exists(image));
         Assert.True(Directory.Exists(AppConst.Cache_Image_Path));
         Assert.Contains("\"清理成功\"", app.Screen);
         Assert.Null(app.Find(PopUp + "UIClearCachePanel"));

@@ -186,7 +186,7 @@ public class ServerJobsTests
     {
         using var app = new App(Content.Standard);
         const string Scan = "UIRoot/Normal_Panel/UIScanPanel/";
-        bool[] Big() => app.Find(Scan + "m_TrDotElem").transform.Cast<Transform>().Skip(1).Select(t => t.Find("Big").gameObject.activeSelf).ToArray();
+        bool[] Big() => Enumerable.Range(1, app.Find(Scan + "m_TrDotElem").transform.childCount - 1).Select(i => app.Find(Scan + "m_TrDotElem").transform.GetChild(i).Find("Big").gameObject.activeSelf).ToArray();
         app.Do("click " + Bar + "m_ScanningBTn", "wait 1");
         Assert.Contains("Gamma Project", PlayerPrefs.GetString("PlayerKeysBannerList"));
         Assert.Equal(new[] { true, false }, Big());

@@ -9,13 +9,14 @@ namespace garmeLin
     public static class AppConst
     {
         /// <summary>
-        /// The content server's address comes from the GARMELIN_SERVER setting, read on every use.
+        /// The content server's address comes from the GARMELIN_SERVER setting, read on every use;
+        /// without it every request fails as if the server were down.
         /// </summary>
         public static string Server_Address
         {
             get
             {
-                return (Environment.GetEnvironmentVariable("GARMELIN_SERVER") ?? "http://localhost:8686").TrimEnd('/');
+                return (Environment.GetEnvironmentVariable("GARMELIN_SERVER") ?? string.Empty).TrimEnd('/');
             }
         }
 

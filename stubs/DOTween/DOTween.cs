@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { OutQuad, Linear }
 
     public abstract class Tween
     {
@@ -36,16 +36,7 @@ namespace DG.Tweening
             return true;
         }
 
-        float Eased(float t)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                default: return 1 - (1 - t) * (1 - t);
-            }
-        }
+        float Eased(float t) => ease == Ease.Linear ? t : 1 - (1 - t) * (1 - t);
     }
 
     public class Tweener : Tween
@@ -127,12 +118,7 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t.killed) return;
-            if (complete) { t.Advance(t.delay + t.duration + 1); return; }
-            t.killed = true;
-        }
+        public static void Kill(this Tween t) => t.killed = true;
         public static bool IsPlaying(this Tween t) => !t.killed && (t.started || !t.nested);
     }
 

@@ -8,17 +8,10 @@ namespace cn.sharerec
     public static class ShareREC
     {
         public static Action OnRecorderStoppedHandler;
-        public static bool IsRecording { get; private set; }
-
         public static bool IsAvailable() => true;
-        public static void StartRecorder()
-        {
-            IsRecording = true;
-            Player.Print("recorder: started");
-        }
+        public static void StartRecorder() => Player.Print("recorder: started");
         public static void StopRecorder()
         {
-            IsRecording = false;
             Player.Print("recorder: stopped");
             OnRecorderStoppedHandler?.Invoke();
         }

@@ -9,7 +9,7 @@ namespace cn.sharesdk.unity3d
 {
     public enum PlatformType { SinaWeibo = 1, WeChat = 22, WeChatMoments = 23, QQ = 24 }
     public enum ResponseState { Begin, Success, Fail, Cancel }
-    public enum ContentType { Auto = 0, Text = 1, Image = 2, Webpage = 4 }
+    public enum ContentType { Auto = 0 }
 
     public delegate void EventHandler(int reqID, ResponseState state, PlatformType type, Hashtable data);
 

@@ -22,8 +22,8 @@ namespace SuperScrollView
 
     public class LoopListViewItem2 : MonoBehaviour
     {
-        public int ItemIndex { get; internal set; }
-        public string ItemPrefabName { get; internal set; }
+        internal int ItemIndex;
+        internal string ItemPrefabName;
         public float DistanceWithViewPortSnapCenter { get; internal set; }
         internal float Size(bool horizontal) { var r = ((RectTransform)transform).rect; return horizontal ? r.width : r.height; }
     }

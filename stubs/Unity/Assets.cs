@@ -10,7 +10,7 @@ using SkiaSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {
@@ -38,7 +38,6 @@ namespace UnityEngine
             return true;
         }
         public byte[] EncodeToJPG() => SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 75).ToArray();
-        public byte[] EncodeToPNG() => SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray();
         /// <summary>Reads the active render target, which the stand-in's camera leaves blank.</summary>
         public void ReadPixels(Rect source, int destX, int destY) => bitmap.Erase(SKColors.Black);
         public void Apply() { }
@@ -52,9 +51,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture.name };
+        internal Rect rect;
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, name = texture.name };
     }
 
     public class AudioClip : Object
@@ -76,12 +74,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool playOnAwake;
         public float volume = 1f;
-        public float time;
+        internal float time;
         public bool isPlaying { get; private set; }
 
-        void Awake() { if (playOnAwake && clip != null) Play(); }
         public void Play() => isPlaying = true;
         public void Pause() => isPlaying = false;
         public void Stop() { isPlaying = false; time = 0; }
@@ -153,10 +149,7 @@ namespace UnityEngine
         public Texture mainTexture;
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled = true;
-    }
+    public class Renderer : Component { }
 
     public class MeshRenderer : Renderer
     {
@@ -174,7 +167,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 }
 
@@ -184,7 +176,7 @@ namespace UnityEngine.Video
     {
         public string url;
         public bool playOnAwake;
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying;
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
     }

@@ -24,10 +24,7 @@ namespace UnityEngine
         static void Set(string key, object value) { Prefs[key] = value; Save(); }
 
         public static void SetString(string key, string value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, value);
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is long l ? (int)l : v is int i ? i : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
         public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
@@ -62,12 +59,12 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> task;
         string failure;
-        public string url { get; }
+        readonly string url;
 
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
@@ -96,7 +93,6 @@ namespace UnityEngine
 
         internal void Wait() => task.Wait();
         public bool isDone => task.IsCompleted;
-        public override bool keepWaiting => !isDone;
         public float progress => isDone ? 1f : 0f;
         public string error => isDone ? failure : null;
         public byte[] bytes => isDone ? task.Result ?? new byte[0] : new byte[0];
@@ -110,7 +106,6 @@ namespace UnityEngine
                 return tex;
             }
         }
-        public void Dispose() { }
     }
 }
 

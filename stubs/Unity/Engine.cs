@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime => Player.FrameTime;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         internal static void Reset() { time = 0; frameCount = 0; }
         internal static void Advance() { frameCount++; time = frameCount * Player.FrameTime; }
     }
@@ -62,26 +62,25 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static Logger unityLogger { get; } = new Logger();
-        public static Logger logger => unityLogger;
+        public static Logger logger { get; } = new Logger();
         static void Print(string kind, object message)
         {
-            if (unityLogger.logEnabled) Player.Print(kind + message);
+            if (logger.logEnabled) Player.Print(kind + message);
         }
         public static void Log(object message) => Print("log: ", message);
         public static void LogWarning(object message) => Print("warning: ", message);
-        public static void LogError(object message) => Print("error: ", message);
-        public static void LogException(Exception e) => Print("exception: ", e);
+        internal static void LogError(object message) => Print("error: ", message);
+        internal static void LogException(Exception e) => Print("exception: ", e);
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
+        public int fingerId { get; internal set; }
+        public Vector2 position { get; internal set; }
+        public Vector2 deltaPosition { get; internal set; }
+        public TouchPhase phase { get; internal set; }
     }
 
     /// <summary>Input for the current frame, from the frames that the host's touch command queued.</summary>
@@ -101,7 +100,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => current.touches[index];
         public static bool GetMouseButtonDown(int button) => button == 0 && current.down;
         public static bool GetMouseButtonUp(int button) => button == 0 && current.up;
-        public static bool GetMouseButton(int button) => button == 0 && current.touches.Length > 0;
         public static Vector3 mousePosition => current.touches.Length > 0 ? (Vector3)current.touches[0].position : Vector3.zero;
         /// <summary>"Mouse X" and "Mouse Y" follow the first finger's movement, 0.1 a pixel.</summary>
         public static float GetAxis(string axisName)
@@ -120,7 +118,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider { get; internal set; }
+        internal Collider collider;
         public Transform transform => collider?.transform;
     }
 
@@ -138,11 +136,11 @@ namespace UnityEngine
             var target = Input.pointerTarget;
             var col = target != null && target.activeInHierarchy ? target.GetComponent<Collider>() : null;
             hitInfo = new RaycastHit { collider = col };
-            return col != null && col.enabled;
+            return col != null;
         }
     }
 
-    public class Collider : Component { public bool enabled = true; }
+    public class Collider : Component { }
     public class BoxCollider : Collider { }
 
     public class Camera : Behaviour

@@ -94,7 +94,7 @@ namespace UnityEngine
             }
         }
 
-        static PointerEventData Pointer(GameObject go) => new PointerEventData { position = new Vector2(Screen.width / 2f, Screen.height / 2f), pointerPress = go };
+        static PointerEventData Pointer() => new PointerEventData { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
 
         /// <summary>A tap: on UI the pointer handlers and buttons, on a 3D object its OnMouse messages.</summary>
         public static void Click(GameObject go)
@@ -104,7 +104,7 @@ namespace UnityEngine
                 if (field.gameObject != go) field.DeactivateInputField();
             if (go.transform is RectTransform)
             {
-                var data = Pointer(go);
+                var data = Pointer();
                 Handle<IPointerDownHandler>(go, h => h.OnPointerDown(data));
                 Handle<IPointerUpHandler>(go, h => h.OnPointerUp(data));
                 Handle<IPointerClickHandler>(go, h => h.OnPointerClick(data));
@@ -129,7 +129,7 @@ namespace UnityEngine
         static void Drag(GameObject go, float dx, float dy)
         {
             if (!Usable(go)) return;
-            var data = Pointer(go);
+            var data = Pointer();
             var start = data.position;
             Handle<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
             for (int i = 1; i <= 10; i++)
@@ -189,7 +189,7 @@ namespace UnityEngine
                     case Button _: parts.Add("[button]"); break;
                     case Slider x: parts.Add("[slider " + x.value.ToString("0.00", CultureInfo.InvariantCulture) + "]"); break;
                     case CanvasGroup x when x.alpha != 1 || !x.blocksRaycasts: parts.Add("[alpha " + x.alpha.ToString("0.00", CultureInfo.InvariantCulture) + (x.blocksRaycasts ? "" : " blocking off") + "]"); break;
-                    case AudioSource x when x.isPlaying: parts.Add("[audio " + x.clip?.name + " playing]"); break;
+                    case AudioSource x when x.isPlaying: parts.Add(string.Format(CultureInfo.InvariantCulture, "[audio {0} playing {1:0.00}s]", x.clip?.name, x.time)); break;
                     case VideoPlayer x: parts.Add("[video " + x.url + (x.isPlaying ? " playing" : " stopped") + "]"); break;
                     case SpriteRenderer x: parts.Add("[sprite" + (x.sprite != null ? " " + x.sprite.name : "") + " " + x.color + "]"); break;
                     case Animator x: var s = x.GetCurrentAnimatorStateInfo(0); parts.Add(string.Format(CultureInfo.InvariantCulture, "[animator {0} {1:0.00} speed={2}]", s.name, s.normalizedTime, x.speed)); break;

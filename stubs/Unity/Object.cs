@@ -33,7 +33,6 @@ namespace UnityEngine
             set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else m_Name = value; }
         }
 
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object o) => o is Object other ? this == other : o == null && destroyed;
         public override int GetHashCode() => id;
@@ -43,11 +42,9 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !Dead(o);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (Dead(obj)) return;
-            if (t > 0) { Player.Schedule(t, () => Destroy(obj)); return; }
             switch (obj)
             {
                 case GameObject go: go.DestroyTree(); break;
@@ -56,7 +53,6 @@ namespace UnityEngine
                 default: obj.destroyed = true; break;
             }
         }
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -69,7 +65,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Prefab.Clone(original, parent);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type)
+        internal static Object FindObjectOfType(Type type)
         {
             foreach (var go in Player.SceneObjects())
             {
@@ -91,7 +87,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false) { }
         internal GameObject(string name, bool asset, bool rect)
         {
@@ -118,7 +113,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
@@ -159,8 +154,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c));
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+        internal Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c));
+        internal T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -189,14 +184,12 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
+        internal Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public bool CompareTag(string t) => gameObject.CompareTag(t);
+        internal T[] GetComponents<T>() => gameObject.GetComponents<T>();
     }
 
     public class Behaviour : Component
@@ -212,7 +205,7 @@ namespace UnityEngine
                 if (gameObject.activeInHierarchy) Player.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class Coroutine : YieldInstruction
@@ -240,12 +233,6 @@ namespace UnityEngine
             Player.Step(co);
             return co;
         }
-        public void StopCoroutine(Coroutine co)
-        {
-            if (co == null) return;
-            co.done = true;
-            coroutines.Remove(co);
-        }
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines) co.done = true;
@@ -256,7 +243,6 @@ namespace UnityEngine
         {
             Player.Schedule(time, () => { if (this) Player.Send(this, methodName); }, this);
         }
-        public void CancelInvoke() => Player.CancelInvokes(this);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -270,12 +256,4 @@ namespace UnityEngine
     }
 
     public class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
 }

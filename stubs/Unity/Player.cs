@@ -36,7 +36,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Clear();
             Net = true;
-            Debug.unityLogger.logEnabled = true;
+            Debug.logger.logEnabled = true;
             Application.SetDataPath(persistentDataPath);
             activeScene = "";
             SceneManager.Clear();
@@ -109,7 +109,6 @@ namespace UnityEngine
         }
 
         internal static void Schedule(float delay, Action action, MonoBehaviour owner = null) => timers.Add((Time.time + delay, action, owner));
-        internal static void CancelInvokes(MonoBehaviour owner) => timers.RemoveAll(t => t.owner == owner);
 
         /// <summary>Runs one frame: Start, Update, timers, coroutines, LateUpdate, end of frame, scene loads.</summary>
         public static void Frame()
@@ -224,7 +223,7 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        public string name { get; internal set; }
+        internal string name;
     }
 
     public static class SceneManager
@@ -238,7 +237,6 @@ namespace UnityEngine.SceneManagement
             Player.Load(op);
             return op;
         }
-        public static Scene GetActiveScene() => new Scene { name = Player.activeScene };
         internal static void Clear() => sceneLoaded = null;
         internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
     }

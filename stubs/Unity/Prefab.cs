@@ -215,12 +215,12 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>The app's Resources folder, copied beside the program by the build.</summary>
-        public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type type)
+        internal static Object Load(string path, Type type)
         {
             string key = path + "|" + type.Name;
             if (loaded.TryGetValue(key, out var o) && o) return o;
@@ -268,8 +268,7 @@ namespace UnityEngine
         }
 
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public Object LoadAsset(string name, Type type)
+        internal Object LoadAsset(string name, Type type)
         {
             string key = name + "|" + type.Name;
             if (loaded.TryGetValue(key, out var o)) return o;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTf;
         internal readonly List<Transform> children = new List<Transform>();
@@ -24,8 +24,8 @@ namespace UnityEngine
             get => Quaternion.Euler(euler);
             set => euler = value.eulerAngles;
         }
-        public Quaternion rotation => parentTf == null ? localRotation : parentTf.rotation * localRotation;
-        public Vector3 lossyScale => parentTf == null ? localScale : Vector3.Scale(parentTf.lossyScale, localScale);
+        internal Quaternion rotation => parentTf == null ? localRotation : parentTf.rotation * localRotation;
+        internal Vector3 lossyScale => parentTf == null ? localScale : Vector3.Scale(parentTf.lossyScale, localScale);
         public Vector3 position
         {
             get => parentTf == null ? localPosition : parentTf.position + parentTf.rotation * Vector3.Scale(parentTf.lossyScale, localPosition);
@@ -39,15 +39,10 @@ namespace UnityEngine
             }
         }
 
-        public Transform parent
-        {
-            get => parentTf;
-            set => SetParent(value);
-        }
-        public Transform root => parentTf == null ? this : parentTf.root;
+        public Transform parent => parentTf;
+        internal Transform root => parentTf == null ? this : parentTf.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -72,12 +67,6 @@ namespace UnityEngine
         {
             parentTf?.children.Remove(this);
             parentTf = null;
-        }
-        public void SetAsLastSibling()
-        {
-            if (parentTf == null) return;
-            parentTf.children.Remove(this);
-            parentTf.children.Add(this);
         }
 
         public Transform Find(string path)

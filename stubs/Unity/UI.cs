@@ -48,7 +48,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
@@ -61,9 +60,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             InvokePersistent(arg0);
             foreach (var c in calls.ToArray()) c(arg0);
@@ -81,17 +78,12 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData
-    {
-        public GameObject selectedObject;
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 delta;
-        public int pointerId;
-        public GameObject pointerPress;
+        internal Vector2 delta;
     }
 
     public class UIBehaviour : MonoBehaviour { }
@@ -107,7 +99,6 @@ namespace UnityEngine.EventSystems
             var over = Input.pointerTarget;
             return over != null && over.GetComponentInParent<RectTransform>() != null;
         }
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
     }
 
     public class BaseInputModule : UIBehaviour { }
@@ -144,8 +135,7 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform => transform as RectTransform;
+        internal RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -170,7 +160,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 30;
-        public float lineSpacing = 1f;
 
         /// <summary>Lines times 1.5 font sizes a line: a character of CJK or full width takes one
         /// font size across, any other half; a line wraps at the rect's width.</summary>
@@ -185,15 +174,12 @@ namespace UnityEngine.UI
                     float w = line.Sum(ch => ch > 0x2E7F ? fontSize : fontSize / 2f);
                     lines += Math.Max(1, (int)Math.Ceiling(w / Math.Max(width, 1)));
                 }
-                return lines * fontSize * 1.5f * lineSpacing;
+                return lines * fontSize * 1.5f;
             }
         }
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
+    public class Selectable : UIBehaviour { }
 
     public class Button : Selectable, IPointerClickHandler
     {
@@ -205,7 +191,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) m_OnClick.Invoke();
+            if (isActiveAndEnabled) m_OnClick.Invoke();
         }
     }
 
@@ -221,7 +207,7 @@ namespace UnityEngine.UI
 
         public void ActivateInputField() => isFocused = true;
         /// <summary>Losing focus ends the edit, as Unity's field does.</summary>
-        public void DeactivateInputField()
+        internal void DeactivateInputField()
         {
             if (!isFocused) return;
             isFocused = false;
@@ -232,10 +218,8 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float minValue = 0f;
-        public float maxValue = 1f;
         [SerializeField] float m_Value;
-        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, 0, 1); }
     }
 
     public class ScrollRect : UIBehaviour

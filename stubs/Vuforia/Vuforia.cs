@@ -28,12 +28,13 @@ namespace Vuforia
         public enum CameraDirection { CAMERA_DEFAULT, CAMERA_BACK, CAMERA_FRONT }
         public static CameraDevice Instance => PerRun<CameraDevice>.Get();
         CameraDirection direction = CameraDirection.CAMERA_DEFAULT;
-        public bool IsStarted { get; private set; } = true;
+        bool started = true;
         public CameraDirection GetCameraDirection() => direction;
-        public bool Init(CameraDirection cameraDirection) { direction = cameraDirection; return true; }
-        public bool Deinit() => true;
-        public bool Start() => IsStarted = true;
-        public bool Stop() { IsStarted = false; return true; }
+        /// <summary>The direction changes only while the camera is stopped.</summary>
+        public bool Init(CameraDirection cameraDirection) { if (started) return false; direction = cameraDirection; return true; }
+        public bool Deinit() => !started;
+        public bool Start() => started = true;
+        public bool Stop() { started = false; return true; }
     }
 
     public static class VuforiaUnity
@@ -48,16 +49,16 @@ namespace Vuforia
 
     public class TrackableBehaviour : MonoBehaviour
     {
-        public enum Status { NO_POSE, LIMITED, DETECTED, TRACKED, EXTENDED_TRACKED }
+        public enum Status { NO_POSE, DETECTED, TRACKED, EXTENDED_TRACKED }
         public string TrackableName { get; internal set; }
-        public Status CurrentStatus { get; private set; }
+        Status status;
         internal DataSet dataSet;
         readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler) => handlers.Add(handler);
         internal void SetStatus(Status status)
         {
-            var previous = CurrentStatus;
-            CurrentStatus = status;
+            var previous = this.status;
+            this.status = status;
             foreach (var h in handlers.ToArray()) h.OnTrackableStateChanged(previous, status);
         }
     }
@@ -79,7 +80,7 @@ namespace Vuforia
 
     public abstract class Tracker
     {
-        public bool IsActive { get; private set; }
+        internal bool IsActive { get; private set; }
         public bool Start() => IsActive = true;
         public void Stop() => IsActive = false;
     }
@@ -103,7 +104,7 @@ namespace Vuforia
             }
             return true;
         }
-        public bool DeactivateDataSet(DataSet dataSet) => active.Remove(dataSet);
+        internal bool DeactivateDataSet(DataSet dataSet) => active.Remove(dataSet);
         public bool DestroyDataSet(DataSet dataSet, bool destroyTrackables)
         {
             DeactivateDataSet(dataSet);
