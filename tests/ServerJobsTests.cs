@@ -105,7 +105,7 @@ public class ServerJobsTests
         app.Do("click " + Bar + "m_MeBtn", "click " + Bar + "m_DisCoverBtn");
         Assert.Equal("Alpha Project", Texts(app, Page + "HomePageItem#0/Text"));
         app.Do("click " + Page + "HomePageItem#0/Button");
-        Assert.Equal(1, app.Find(PopUp + "UISubProjectPanel").GetComponentsInChildren<SubProjectItem>().Length);
+        Assert.Single(app.Find(PopUp + "UISubProjectPanel").GetComponentsInChildren<SubProjectItem>());
         Assert.Contains("\"Delta\"", app.Screen);
     }
 

@@ -214,6 +214,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Func<bool> waitUntil;
         internal bool endOfFrame, done;
+        internal int frame;
     }
 
     public class MonoBehaviour : Behaviour

@@ -146,14 +146,16 @@ namespace UnityEngine
             foreach (var go in SceneObjects().ToArray())
                 foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
                     foreach (var co in mb.coroutines.ToArray())
-                        if (!co.done && co.endOfFrame == endOfFrame && (co.waitUntil == null || co.waitUntil())) Step(co);
+                        if (!co.done && co.endOfFrame == endOfFrame && (endOfFrame || Time.frameCount > co.frame) && (co.waitUntil == null || co.waitUntil())) Step(co);
         }
 
-        /// <summary>Advances a coroutine to its next yield and records what it waits for.</summary>
+        /// <summary>Advances a coroutine to its next yield and records what it waits for; as in Unity,
+        /// it resumes in a later frame at the earliest, or at this frame's end.</summary>
         internal static void Step(Coroutine co)
         {
             co.waitUntil = null;
             co.endOfFrame = false;
+            co.frame = Time.frameCount;
             while (co.stack.Count > 0 && !co.done)
             {
                 var top = co.stack.Peek();
@@ -161,17 +163,15 @@ namespace UnityEngine
                 try { more = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); co.stack.Clear(); break; }
                 if (!more) { co.stack.Pop(); continue; }
-                int frame = Time.frameCount;
                 switch (top.Current)
                 {
-                    case null: co.waitUntil = () => Time.frameCount > frame; return;
                     case WaitForSeconds w: float at = Time.time + w.seconds; co.waitUntil = () => Time.time >= at - 1e-4f; return;
                     case WaitForEndOfFrame _: co.endOfFrame = true; return;
                     case Coroutine other: co.waitUntil = () => other.done || other.stack.Count == 0; return;
                     case AsyncOperation op: co.waitUntil = () => op.isDone; return;
                     case WWW www: co.waitUntil = () => www.isDone; return;
                     case IEnumerator nested: co.stack.Push(nested); continue;
-                    default: co.waitUntil = () => Time.frameCount > frame; return;
+                    default: return;
                 }
             }
             co.done = true;
