@@ -242,7 +242,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Player.Schedule(time, () => { if (this) Player.Send(this, methodName); }, this);
+            Player.Schedule(time, () => { if (this) Player.Send(this, methodName); });
         }
 
         public static void print(object message) => Debug.Log(message);

@@ -16,7 +16,7 @@ namespace UnityEngine
         static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> toStart = new List<MonoBehaviour>();
         static readonly HashSet<Component> awoken = new HashSet<Component>();
-        static readonly List<(float at, Action action, MonoBehaviour owner)> timers = new List<(float, Action, MonoBehaviour)>();
+        static readonly List<(float at, Action action)> timers = new List<(float, Action)>();
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
         internal static readonly List<WWW> pending = new List<WWW>();
@@ -108,7 +108,7 @@ namespace UnityEngine
                 }
         }
 
-        internal static void Schedule(float delay, Action action, MonoBehaviour owner = null) => timers.Add((Time.time + delay, action, owner));
+        internal static void Schedule(float delay, Action action) => timers.Add((Time.time + delay, action));
 
         /// <summary>Runs one frame: Start, Update, timers, coroutines, LateUpdate, end of frame, scene loads.</summary>
         public static void Frame()
@@ -126,7 +126,7 @@ namespace UnityEngine
             foreach (var t in timers.Where(t => t.at <= Time.time + 1e-4f).ToArray())
             {
                 timers.Remove(t);
-                if (t.owner is null || !t.owner.destroyed) t.action();
+                t.action();
             }
             StepAll(false);
             Broadcast("LateUpdate");

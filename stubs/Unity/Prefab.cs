@@ -140,7 +140,6 @@ namespace UnityEngine
             copy.name = source.name + "(Clone)";
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-            copy.isAsset = false;
             foreach (var t in copy.GetComponentsInChildren<Transform>(true)) t.gameObject.isAsset = false;
             if (parent != null) { copy.transform.parentTf = parent; parent.children.Add(copy.transform); }
             else Player.AddRoot(copy);
