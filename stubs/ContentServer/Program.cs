@@ -6,5 +6,4 @@ using var s = ContentServer.Server.Start(dir, int.Parse(Arg("--port", Environmen
 Console.WriteLine($"ContentServer listening on {s.Url} serving {dir}");
 var done = new TaskCompletionSource();
 Console.CancelKeyPress += (_, e) => { e.Cancel = true; done.TrySetResult(); };
-_ = Task.Run(() => { Console.In.ReadToEnd(); done.TrySetResult(); });
 done.Task.Wait();
