@@ -117,10 +117,10 @@ public class ARTests
     }
 
     [Fact]
-    public void RecoveryImagesAndCloseInScanMode()
+    public void FailedDownloadRecoveryImagesAndCloseInScanMode()
     {
         using var app = new App(Content.Standard);
-        app.Do("click " + Bar + "m_ScanningBTn", "click " + Normal + "UIScanPanel/m_GotoARScenes", "wait 1", "track Alpha", "wait 1");
+        app.Do("click " + Bar + "m_ScanningBTn", "click " + Normal + "UIScanPanel/m_GotoARScenes", "wait 1", "track Delta", "wait 1", "track Alpha", "wait 1");
         var root = app.Find("ARCamera/AR").transform;
         app.Do("touch move 300 0", "touch pinch 400");
         Assert.NotEqual(Vector3.one, root.localScale);
@@ -143,6 +143,9 @@ public class ARTests
         Assert.Equal("幻眼浏览器", Title(app));
         app.Do("track Gamma", "wait 1");
         Assert.NotNull(app.Find("ARCamera/AR/Gamma"));
+        var angles = root.localEulerAngles;
+        app.Do("touch move 100 0");
+        Assert.NotEqual(angles, root.localEulerAngles);
         app.Do("click " + Found + "ShowImageBtn");
         Assert.NotNull(app.Find(Normal + "UIShowImagePanel"));
     }

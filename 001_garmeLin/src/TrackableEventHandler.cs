@@ -71,6 +71,8 @@ namespace garmeLin
                 if (!string.IsNullOrEmpty(www.error))
                 {
                     isLoading = false;
+                    // Nothing is shown, so scanning goes on.
+                    MonoSingleton<ARManager>.Instance.OpenSanEffect = true;
                     Log.ICatching("资源包下载失败：" + www.error);
                     MonoSingleton<UIManager>.Instance.ShowTips("无网络连接，请检查配置", 1.5f);
                     yield break;
@@ -105,6 +107,7 @@ namespace garmeLin
             arManager.CurMapObj = map != null ? map.gameObject : null;
             mContent.GetComponentInChildren<ABMain>(true).Init(mBundle, videoPath);
             arManager.ClearAction = CloseTrackable;
+            arManager.TrAr.GetComponent<enlarge>().enabled = true;
             isLoading = false;
             MonoSingleton<UIManager>.Instance.OpenPanel<UIOnTrackingFound>(UIType.Normal, trName);
         }
