@@ -58,13 +58,26 @@ public class ServerJobsTests
     }
 
     [Fact]
-    public void AnOldVersionIsToldToUpdateAndAMissingServerFailsTheDatabases()
+    public void OnlyAnOlderVersionIsToldToUpdateAndFailuresEndTheDatabaseStep()
     {
         using (var app = new App(c => { Content.Standard(c); c.Version("9.9.9"); }))
         {
             Assert.Contains("\"当前版本过低，请更新最新版本\"", app.Screen);
             Assert.Contains("open: ", app.Do("wait 1"));
             Assert.False(MonoSingleton<ARManager>.Instance.isInitDatabase);
+        }
+        using (var app = new App(c => { Content.Standard(c); c.Version("0.12.0"); }))
+            Assert.True(MonoSingleton<ARManager>.Instance.isInitDatabase);
+        using (var app = new App(Content.Standard))
+        {
+            Directory.Delete(Path.Combine(app.Data, "Atlas"), true);
+            Player.Reset(app.Data);
+            Scenes.Register(true, 0);
+            Player.Start();
+            for (int i = 0; i < 30 && app.Find(PopUp + "UIDownloadDatabase/TopPanel/UpdateCountText")?.GetComponent<Text>().text != "已加载：1/4"; i++) Player.Frame();
+            app.Do("net off", "wait 1");
+            Assert.Null(app.Find(PopUp + "UIDownloadDatabase"));
+            Assert.Equal(new[] { "Alpha" }, MonoSingleton<ARManager>.Instance.TotalXmlName);
         }
         using (var app = new App(c => File.Delete(Path.Combine(c.Dir, "version.json"))))
         {
@@ -133,7 +146,7 @@ public class ServerJobsTests
     [Fact]
     public void SearchListsMatchesMovesTheFieldAndClearsOnTap()
     {
-        using var app = new App(Content.Standard);
+        using var app = new App(c => { Content.Standard(c); c.Projects(Content.Alpha, Content.Gamma, Content.Empty, Content.Project(4, new string('长', 40))); });
         const string Pop = PopUp + "UISearchPop/";
         const string Found = Pop + "loopListView2/Content/HomePageItem#";
         app.Do("click " + Discover + "SearchBtn");
@@ -142,7 +155,9 @@ public class ServerJobsTests
         app.Do("type " + Pop + "m_InputField", "wait 1");
         Assert.Equal(start, field.position);
         Assert.False(app.Shown(Found + "0"));
-        app.Do("type " + Pop + "m_InputField Project", "wait 1");
+        app.Do("type " + Pop + "m_InputField 长", "wait 1", "type " + Pop + "m_InputField Project", "wait 1");
+        float Height(int row) => ((RectTransform)app.Find(Found + row).transform).rect.height;
+        Assert.Equal(Height(1), Height(0));
         Assert.Equal("Alpha Project|Gamma Project|Empty Project", string.Join("|", new[] { 0, 1, 2 }.Select(i => Texts(app, Found + i + "/Text"))));
         Assert.Equal(app.Find(Pop + "m_EndPos").transform.position, field.position);
         app.Do("click " + Pop + "m_InputField", "wait 1");
@@ -198,6 +213,10 @@ public class ServerJobsTests
         app.Start(false);
         app.Do("click " + Bar + "m_ScanningBTn", "wait 1");
         Assert.Equal(new[] { true, false }, Big());
+
+        using var none = new App(c => { Content.Standard(c); c.Write("banners.json", "[]"); });
+        none.Do("click " + Bar + "m_ScanningBTn", "wait 1", "click " + Scan + "m_GotoARScenes", "wait 1");
+        Assert.Contains("scene ARScene", none.Screen);
     }
 
     [Fact]
@@ -237,6 +256,9 @@ public class ServerJobsTests
         cache.DownLoadSaveMemory(url, t => c = t);
         Assert.NotNull(c);
         File.Move(file + ".kept", file);
+        cache.DownLoadOnce(url, t => throw new InvalidOperationException());
+        cache.DownLoadOnce(url, t => c = null);
+        Assert.Null(c);
         bool called = false;
         cache.DownLoadSaveMemory(AppConst.Download_Address + "img/none.png", t => called = true);
         app.Do("wait 0.1");

@@ -103,6 +103,10 @@ namespace garmeLin
                 screenShot.Apply();
                 action(screenShot);
             }
+            else
+            {
+                Destroy(screenShot);
+            }
         }
 
         public void GotoARScenesEvent(IUIPanel uIPanel)

@@ -138,6 +138,7 @@ namespace garmeLin
                 Log.ICatching("图片下载错误URl：" + url, 0);
                 Log.ICatching(www.error, 0);
             }
+            www.Dispose();
         }
 
         private void DownLoadFromLocal(string filePath, Action<Texture2D> action, bool isCache = false)
@@ -166,6 +167,8 @@ namespace garmeLin
             }
             catch (Exception e)
             {
+                // The entry is dropped, so the next request for this file loads it again.
+                CurrentDowningDic.Remove(filePath);
                 Log.IColor("下载图片出错：" + e.Message, 0);
             }
         }

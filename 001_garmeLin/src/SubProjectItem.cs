@@ -94,6 +94,7 @@ namespace garmeLin
             else
             {
                 RightBtn.gameObject.SetActive(false);
+                RightText.text = string.Empty;
             }
 
 
@@ -108,7 +109,7 @@ namespace garmeLin
             }
 
             // The taller text decides the growth. For example, text 84 high gives 407 + (84 − 42)
-            // = 449. A hidden right tile still keeps its old text in the comparison.
+            // = 449. A hidden right tile has no text, so it adds no height.
             if (LeftText.preferredHeight != InitHeight || RightText.preferredHeight != InitHeight)
             {
                 if (LeftText.preferredHeight >= RightText.preferredHeight)

@@ -60,14 +60,20 @@ namespace garmeLin
             IOExtension.CreateDirIfNotExists(AppConst.Atlas_CacheZIP_Path);
             IOExtension.CreateDirIfNotExists(AppConst.Atlas_DataPath);
             TipText.text = "正在加载识别图";
-            // Versions are compared by removing the dots and parsing the rest as an integer, so
-            // "1.2.3" becomes 123. A version that fails to parse counts as 0.
+            // Versions are compared part by part as integers, up to the first part that differs,
+            // so "1.0" is newer than "0.12.0". A missing part, or one that fails to parse, counts as 0.
             HttpHelper.GetRequest<CompareVersionsJson>(AppConst.Post_ComVersion, (CompareVersionsJson json) =>
             {
                 int webGuid = 0;
                 int curGuid = 0;
-                int.TryParse(json.data.limitVersion.Replace(".", string.Empty), out webGuid);
-                int.TryParse(Application.version.Replace(".", string.Empty), out curGuid);
+                string[] webParts = json.data.limitVersion.Split('.');
+                string[] curParts = Application.version.Split('.');
+                for (int i = 0; webGuid == curGuid && i < Math.Max(webParts.Length, curParts.Length); i++)
+                {
+                    webGuid = curGuid = 0;
+                    if (i < webParts.Length) int.TryParse(webParts[i], out webGuid);
+                    if (i < curParts.Length) int.TryParse(curParts[i], out curGuid);
+                }
                 if (curGuid < webGuid)
                 {
                     MonoSingleton<UIManager>.Instance.ShowTips("当前版本过低，请更新最新版本", -1f);
@@ -306,7 +312,7 @@ namespace garmeLin
         }
 
         /// <summary>
-        /// Downloads run strictly one at a time: each one that succeeds calls this again, and an
+        /// Downloads run strictly one at a time: each one that ends calls this again, and an
         /// empty queue moves on to unpacking.
         /// </summary>
         private void CheckIsNeedDownLoad()
@@ -344,9 +350,10 @@ namespace garmeLin
             }
             else
             {
-                // After an error the chain stops here: no further downloads start and unpacking
-                // never runs.
+                // After an error the next download starts; the failed database is left out when
+                // unpacking.
                 Log.I("www is error :" + www.error);
+                CheckIsNeedDownLoad();
             }
         }
 

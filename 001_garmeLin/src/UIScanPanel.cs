@@ -239,7 +239,11 @@ namespace garmeLin
         }
         LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)
         {
-
+            // With no banners the carousel stays empty.
+            if (TemCount == 0)
+            {
+                return null;
+            }
             int itemIndex;
             var realIndex = Mathf.Abs(index) % TemCount;
             itemIndex = realIndex == 0 ? 0 : index >= 0 ? realIndex : TemCount - realIndex;

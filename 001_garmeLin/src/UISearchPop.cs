@@ -161,12 +161,16 @@ namespace garmeLin
 
             RawImage img = item.transform.Find("ViewPanel").GetComponentInChildren<RawImage>();
             img.LoadCacheSaveMemory(AppConst.Download_Address + lists[index].main_image);
-            // The size is only changed when the text height differs from 45; a negative value
-            // shrinks the row.
+            // A negative value shrinks the row; a reused row is set back to the prefab height
+            // when the text is one line.
             if (height!=0)
             {
                 RectTransform itemRect = item.GetComponent<RectTransform>();
                 itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ItemDefaultHeight + height);
+            }
+            else
+            {
+                item.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ItemDefaultHeight);
             }
             return item;
         }

@@ -12,6 +12,7 @@ namespace garmeLin
         /// Fade time in seconds for both fading in and fading out.
         /// </summary>
         private float m_Duration = 0.18f;
+        private Tweener m_CloseTween;
 
         protected override void OnInit(params object[] uiData)
         {
@@ -33,10 +34,12 @@ namespace garmeLin
         {
             Tweener t=null;
             m_TipsTex.text = Tips;
+            // An earlier notice's fade-out is stopped, so it does not cut this one short.
+            if (m_CloseTween != null) m_CloseTween.Kill();
             if (CloseTime > 0)
             {
                 // Waits CloseTime seconds, fades out, then hides the panel.
-                t = m_Group.DOFade(0, m_Duration).SetDelay(CloseTime).OnComplete(() => {
+                t = m_CloseTween = m_Group.DOFade(0, m_Duration).SetDelay(CloseTime).OnComplete(() => {
                     Hide();
                 });
             }

@@ -59,7 +59,7 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> task;
@@ -92,6 +92,8 @@ namespace UnityEngine
         }
 
         internal void Wait() => task.Wait();
+        /// <summary>The stand-in holds nothing native; the answer is kept by the finished task.</summary>
+        public void Dispose() { }
         public bool isDone => task.IsCompleted;
         public float progress => isDone ? 1f : 0f;
         public string error => isDone ? failure : null;
