@@ -161,17 +161,10 @@ namespace garmeLin
 
             RawImage img = item.transform.Find("ViewPanel").GetComponentInChildren<RawImage>();
             img.LoadCacheSaveMemory(AppConst.Download_Address + lists[index].main_image);
-            // A negative value shrinks the row; a reused row is set back to the prefab height
-            // when the text is one line.
-            if (height!=0)
-            {
-                RectTransform itemRect = item.GetComponent<RectTransform>();
-                itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ItemDefaultHeight + height);
-            }
-            else
-            {
-                item.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ItemDefaultHeight);
-            }
+            // Set on every row, so a reused row drops the height of its last name; a negative
+            // value shrinks the row.
+            RectTransform itemRect = item.GetComponent<RectTransform>();
+            itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ItemDefaultHeight + height);
             return item;
         }
         /// <summary>
