@@ -43,14 +43,6 @@ namespace garmeLin
         /// </summary>
         private bool IsRefresh = true;
         private float TweenTime = 0.5f;
-        /// <summary>
-        /// dp is never assigned or read in this class.
-        /// </summary>
-        private static System.Action dp;
-
-        public UIDiscoverPanel()
-        {
-        }
 
         /// <summary>
         /// Data comes from the first source that has it: the project list already held by

@@ -8,8 +8,6 @@ namespace garmeLin
     /// </summary>
     public class UIEventMaskPanel : UIPanel
     {
-        public UIEventMaskPanel() { }
-
         private AsyncOperation async;
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
@@ -13,7 +12,6 @@ namespace garmeLin
         [SerializeField] private Text TipTex;
         [SerializeField] private Text ProgressTex;
         private int NetAtlasVer = 1;
-        private static UnityAction ez;
 
         protected override void OnInit(params object[] uiData)
         {
