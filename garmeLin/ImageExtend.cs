@@ -18,7 +18,6 @@ namespace garmeLin
             Sprite _tempSpr = sprite;
             sprite = replaceImage;
             replaceImage = _tempSpr;
-            _tempSpr = null;
             IsDefSpr = !IsDefSpr;
             // Resizes to the new sprite, so sprites of different sizes change the layout.
             SetNativeSize();

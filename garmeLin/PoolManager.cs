@@ -42,8 +42,7 @@ namespace garmeLin
             }
             // On a miss, instantiates from Resources and renames it to the key so it can later be
             // recycled under that key.
-            GameObject GoInstance = Instantiate(Resources.Load<GameObject>(PoolResPath + objName)).Name(objName);
-            return GoInstance;
+            return Instantiate(Resources.Load<GameObject>(PoolResPath + objName)).Name(objName);
         }
 
         public void DelayRecycleObj(GameObject obj, float delay, System.Action action, string objName = null)
@@ -121,7 +120,7 @@ namespace garmeLin
         {
             for (int i = 0; i < count; i++)
             {
-                GameObject InsObj = Instantiate(obj) as GameObject;
+                GameObject InsObj = Instantiate(obj);
                 InsObj.Name(obj.name);
                 InsObj.gameObject.SetActive(false);
                 InsObj.transform.SetParent(this.transform);

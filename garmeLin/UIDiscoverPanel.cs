@@ -4,7 +4,6 @@ namespace garmeLin
     using SuperScrollView;
     using System.Collections.Generic;
     using UnityEngine;
-    using UnityEngine.Events;
     using UnityEngine.UI;
 
     /// <summary>
@@ -58,7 +57,7 @@ namespace garmeLin
             if (MonoSingleton<AppManager>.Instance.ProjectJson != null)
             {
                 this.jsonClass = MonoSingleton<AppManager>.Instance.ProjectJson;
-                this.ListView2.InitListView(this.jsonClass.data.Count, new System.Func<LoopListView2, int, LoopListViewItem2>(this.OnGetItemByIndex));
+                this.ListView2.InitListView(this.jsonClass.data.Count, this.OnGetItemByIndex);
                 this.RefreshCollection();
             }
             else
@@ -69,7 +68,7 @@ namespace garmeLin
                     // The cached JSON is parsed here and also stored on AppManager, so later
                     // panels skip the parse.
                     MonoSingleton<AppManager>.Instance.ProjectJson = this.jsonClass = JsonUtility.FromJson<PostProjectList.PostProjectListJson>(jsonStr);
-                    this.ListView2.InitListView(this.jsonClass.data.Count, new System.Func<LoopListView2, int, LoopListViewItem2>(this.OnGetItemByIndex));
+                    this.ListView2.InitListView(this.jsonClass.data.Count, this.OnGetItemByIndex);
                     this.RefreshCollection();
                 }
                 else
@@ -92,7 +91,7 @@ namespace garmeLin
                     // Caches the response so the next launch can start from PlayerPrefs without a
                     // request.
                     PlayerPrefs.SetString("PlayerKeysProjectList", _jsonClass.ToJson());
-                    this.ListView2.InitListView(_jsonClass.data.Count, new System.Func<LoopListView2, int, LoopListViewItem2>(this.OnGetItemByIndex));
+                    this.ListView2.InitListView(_jsonClass.data.Count, this.OnGetItemByIndex);
                     this.RefreshCollection();
                 }, delegate {
                     Log.I("still Not net");
@@ -176,7 +175,7 @@ namespace garmeLin
                 }
                 else
                 {
-                    this.ListView2page.InitListView(itemCount, new System.Func<LoopListView2, int, LoopListViewItem2>(this.PageTwoOnGetItemByIndex));
+                    this.ListView2page.InitListView(itemCount, this.PageTwoOnGetItemByIndex);
                 }
             }
         }
@@ -184,9 +183,9 @@ namespace garmeLin
         protected override void RegisterUIEvent()
         {
             base.RegisterUIEvent();
-            this.Recommend.onClick.AddListener(new UnityAction(this.ToggleRecommendEvent));
-            this.Collection.onClick.AddListener(new UnityAction(this.ToggleCollectionEvent));
-            this.SearchBtn.onClick.AddListener(new UnityAction(this.SearchBtnEvent));
+            this.Recommend.onClick.AddListener(this.ToggleRecommendEvent);
+            this.Collection.onClick.AddListener(this.ToggleCollectionEvent);
+            this.SearchBtn.onClick.AddListener(this.SearchBtnEvent);
         }
 
         /// <summary>
@@ -209,7 +208,7 @@ namespace garmeLin
             btn.onClick.AddListener(delegate {
                 if (datas.subInfo.Count > 1)
                 {
-                    MonoSingleton<UIManager>.Instance.OpenPanel<UISubProjectPanel>(UIType.PopUp, new object[0]).InitPanel(datas, EnterByPanel.DiscoverPanel);
+                    MonoSingleton<UIManager>.Instance.OpenPanel<UISubProjectPanel>(UIType.PopUp).InitPanel(datas, EnterByPanel.DiscoverPanel);
                     this.Hide();
                 }
                 else if (datas.subInfo.Count > 0)
@@ -280,7 +279,7 @@ namespace garmeLin
             btn.onClick.AddListener(delegate {
                 if (datas.subInfo.Count > 0)
                 {
-                    MonoSingleton<UIManager>.Instance.OpenPanel<UISubProjectPanel>(UIType.PopUp, new object[0]).InitPanel(datas, EnterByPanel.DiscoverPanel);
+                    MonoSingleton<UIManager>.Instance.OpenPanel<UISubProjectPanel>(UIType.PopUp).InitPanel(datas, EnterByPanel.DiscoverPanel);
                     this.Hide();
                 }
                 else
@@ -316,7 +315,7 @@ namespace garmeLin
 
         private void SearchBtnEvent()
         {
-            MonoSingleton<UIManager>.Instance.OpenPanel<UISearchPop>(UIType.PopUp, new object[0]);
+            MonoSingleton<UIManager>.Instance.OpenPanel<UISearchPop>(UIType.PopUp);
             this.Hide();
         }
 

@@ -509,14 +509,9 @@ namespace garmeLin
         /// </summary>
         private bool FileIsCompress(string fileName)
         {
-            bool isc = false;
             string xmlFile = AppConst.Atlas_DataPath + fileName + ".xml";
             string unityFile = AppConst.Atlas_DataPath + fileName + ".dat";
-            if (File.Exists(xmlFile) && File.Exists(unityFile))
-            {
-                isc = true;
-            }
-            return isc;
+            return File.Exists(xmlFile) && File.Exists(unityFile);
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace garmeLin
 
         public void LoadSenceName(string name,IUIPanel uIPanel)
         {
-            var scenceName = name;
-            StartCoroutine(Loading(scenceName));
+            StartCoroutine(Loading(name));
             // The calling panel is stored on UIManager as the last UI, so it can be returned to
             // after the new scene loads.
             MonoSingleton<UIManager>.Instance.SaveLastUI = uIPanel;

@@ -215,7 +215,7 @@ namespace garmeLin
             // one entry.
             if (!mDictNotInheritUI.ContainsKey(uIpanel.name))
             {
-                GameObject UIPrefabs = Instantiate(uIpanel) as GameObject;
+                GameObject UIPrefabs = Instantiate(uIpanel);
                 switch (uIType)
                 {
                     case UIType.Bottom:

@@ -21,7 +21,7 @@ namespace garmeLin
         private void Progress(long all, long now)
         {
             // Fraction done, 0 to 1; all must not be 0 or the result is not a number.
-            float progress = (float)now / (float)all;
+            float progress = (float)now / all;
             ProgressSlider.value = progress;
             // The enter button appears only when the count reaches the total exactly.
             if (all == now)
