@@ -6,7 +6,7 @@ namespace garmeLin
 {
     /// <summary>
     /// Bottom bar that keeps exactly one of the discover, scan and profile pages open;
-    /// EmbarBtnState records which one, and every switch opens the new page, hides the old one and
+    /// NavBarState records which one, and every switch opens the new page, hides the old one and
     /// swaps the two button icons together.
     /// </summary>
     public class UIBottomNavigationBar : UIPanel
@@ -18,7 +18,7 @@ namespace garmeLin
         /// Starts as DisCover in OnInit, so the discover page is assumed to be the one showing when
         /// the bar first appears.
         /// </summary>
-        NavBarBtnState EmbarBtnState;
+        NavBarBtnState NavBarState;
 
         /// <summary>
         /// 是否处于第一次加载状态
@@ -27,7 +27,7 @@ namespace garmeLin
         protected override void OnInit(params object[] uiData)
         {
             base.OnInit(uiData);
-            EmbarBtnState = NavBarBtnState.DisCover;
+            NavBarState = NavBarBtnState.DisCover;
         }
 
         protected override void RegisterUIEvent()
@@ -51,7 +51,7 @@ namespace garmeLin
             }
             // Tapping the tab that is already active scrolls the discover page to the top instead
             // of reopening it.
-            if (EmbarBtnState == NavBarBtnState.DisCover)
+            if (NavBarState == NavBarBtnState.DisCover)
             {
                 MonoSingleton<UIManager>.Instance.GetPanel<UIDiscoverPanel>().MoveToTop();
 
@@ -59,12 +59,12 @@ namespace garmeLin
             }
 
             //如果当前为扫一扫界面
-            if (EmbarBtnState == NavBarBtnState.Scan)
+            if (NavBarState == NavBarBtnState.Scan)
             {
                 MonoSingleton<UIManager>.Instance.OpenPanel<UIDiscoverPanel>(UIType.Normal);
                 MonoSingleton<UIManager>.Instance.HidePanel<UIScanPanel>();
 
-                EmbarBtnState = NavBarBtnState.DisCover;
+                NavBarState = NavBarBtnState.DisCover;
                 SetBtnImg(m_DisCoverBtn, true);
                 SetBtnImg(m_ScanningBTn, false);
             }
@@ -73,7 +73,7 @@ namespace garmeLin
                 MonoSingleton<UIManager>.Instance.OpenPanel<UIDiscoverPanel>(UIType.Normal);
                 MonoSingleton<UIManager>.Instance.HidePanel<UIMePanel>();
 
-                EmbarBtnState = NavBarBtnState.DisCover;
+                NavBarState = NavBarBtnState.DisCover;
                 SetBtnImg(m_DisCoverBtn, true);
                 SetBtnImg(m_MeBtn, false);
             }
@@ -97,22 +97,22 @@ namespace garmeLin
                     if (String.IsNullOrEmpty(_bannerJson)) // 木有缓存
                     {
                         MonoSingleton<UIManager>.Instance.ShowTips("无网络连接，请检查配置", 1.5f);
-                        if (EmbarBtnState == NavBarBtnState.DisCover)
+                        if (NavBarState == NavBarBtnState.DisCover)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIDiscoverPanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_DisCoverBtn, false);
                             SetBtnImg(m_ScanningBTn, true);
 
                         }
-                        else if (EmbarBtnState == NavBarBtnState.Me)
+                        else if (NavBarState == NavBarBtnState.Me)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIMePanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_ScanningBTn, true);
                             SetBtnImg(m_MeBtn, false);
                         }
@@ -127,22 +127,22 @@ namespace garmeLin
 
                         // If scan is already the active tab, none of these branches match and the
                         // page is left as it is.
-                        if (EmbarBtnState == NavBarBtnState.DisCover)
+                        if (NavBarState == NavBarBtnState.DisCover)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal, _jsonClass);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIDiscoverPanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_DisCoverBtn, false);
                             SetBtnImg(m_ScanningBTn, true);
 
                         }
-                        else if (EmbarBtnState == NavBarBtnState.Me)
+                        else if (NavBarState == NavBarBtnState.Me)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal, _jsonClass);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIMePanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_ScanningBTn, true);
                             SetBtnImg(m_MeBtn, false);
                         }
@@ -163,22 +163,22 @@ namespace garmeLin
 
                         // The state is read when the response arrives, not when the tap happened,
                         // so a tab change in the meantime decides which page gets hidden.
-                        if (EmbarBtnState == NavBarBtnState.DisCover)
+                        if (NavBarState == NavBarBtnState.DisCover)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal, _jsonClass);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIDiscoverPanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_DisCoverBtn, false);
                             SetBtnImg(m_ScanningBTn, true);
 
                         }
-                        else if (EmbarBtnState == NavBarBtnState.Me)
+                        else if (NavBarState == NavBarBtnState.Me)
                         {
                             MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal, _jsonClass);
                             MonoSingleton<UIManager>.Instance.HidePanel<UIMePanel>();
 
-                            EmbarBtnState = NavBarBtnState.Scan;
+                            NavBarState = NavBarBtnState.Scan;
                             SetBtnImg(m_ScanningBTn, true);
                             SetBtnImg(m_MeBtn, false);
                         }
@@ -189,22 +189,22 @@ namespace garmeLin
             {
                 // After the first load the scan page is reopened without data, so it keeps
                 // whatever banners it received the first time.
-                if (EmbarBtnState == NavBarBtnState.DisCover)
+                if (NavBarState == NavBarBtnState.DisCover)
                 {
                     MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal);
                     MonoSingleton<UIManager>.Instance.HidePanel<UIDiscoverPanel>();
 
-                    EmbarBtnState = NavBarBtnState.Scan;
+                    NavBarState = NavBarBtnState.Scan;
                     SetBtnImg(m_DisCoverBtn, false);
                     SetBtnImg(m_ScanningBTn, true);
                 }
-                else if (EmbarBtnState == NavBarBtnState.Me)
+                else if (NavBarState == NavBarBtnState.Me)
                 {
                     MonoSingleton<UIManager>.Instance.OpenPanel<UIScanPanel>(UIType.Normal);
                     MonoSingleton<UIManager>.Instance.HidePanel<UIMePanel>();
 
 
-                    EmbarBtnState = NavBarBtnState.Scan;
+                    NavBarState = NavBarBtnState.Scan;
                     SetBtnImg(m_ScanningBTn, true);
                     SetBtnImg(m_MeBtn, false);
                 }
@@ -217,21 +217,21 @@ namespace garmeLin
         void MeOnClickEvent()
         {
             // Tapping "me" while already on the profile page does nothing.
-            if (EmbarBtnState == NavBarBtnState.DisCover)
+            if (NavBarState == NavBarBtnState.DisCover)
             {
                 MonoSingleton<UIManager>.Instance.OpenPanel<UIMePanel>(UIType.Normal);
                 MonoSingleton<UIManager>.Instance.HidePanel<UIDiscoverPanel>();
 
-                EmbarBtnState = NavBarBtnState.Me;
+                NavBarState = NavBarBtnState.Me;
                 SetBtnImg(m_DisCoverBtn, false);
                 SetBtnImg(m_MeBtn, true);
             }
-            else if (EmbarBtnState == NavBarBtnState.Scan)
+            else if (NavBarState == NavBarBtnState.Scan)
             {
                 MonoSingleton<UIManager>.Instance.OpenPanel<UIMePanel>(UIType.Normal);
                 MonoSingleton<UIManager>.Instance.HidePanel<UIScanPanel>();
 
-                EmbarBtnState = NavBarBtnState.Me;
+                NavBarState = NavBarBtnState.Me;
                 SetBtnImg(m_ScanningBTn, false);
                 SetBtnImg(m_MeBtn, true);
             }

@@ -224,17 +224,17 @@ namespace garmeLin
             text.text = datas.name;
             // Amount of title height beyond one 45-unit line. It can be negative, which makes the
             // row shorter than the default height.
-            float n = text.preferredHeight - 45f;
+            float height = text.preferredHeight - 45f;
             RawImage rImgIcon = item.transform.Find("ViewPanel").GetComponentInChildren<RawImage>();
             rImgIcon.LoadCacheSaveMemory(AppConst.Download_Address + datas.main_image, null);
-            RectTransform cat = item.GetComponent<RectTransform>();
-            if (n != 0f)
+            RectTransform itemRect = item.GetComponent<RectTransform>();
+            if (height != 0f)
             {
-                cat.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight + n);
+                itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight + height);
             }
             else
             {
-                cat.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight);
+                itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight);
             }
             return item;
         }
@@ -288,17 +288,17 @@ namespace garmeLin
                 }
             });
             text.text = datas.name;
-            float n = text.preferredHeight - 45f;
+            float height = text.preferredHeight - 45f;
             RawImage rImgIcon = item.transform.Find("ViewPanel").GetComponentInChildren<RawImage>();
             rImgIcon.LoadCacheSaveMemory(AppConst.Download_Address + datas.main_image, null);
-            RectTransform cat = item.GetComponent<RectTransform>();
-            if (n != 0f)
+            RectTransform itemRect = item.GetComponent<RectTransform>();
+            if (height != 0f)
             {
-                cat.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight + n);
+                itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight + height);
             }
             else
             {
-                cat.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight);
+                itemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.ItemDefaultHeight);
             }
             return item;
         }

@@ -64,17 +64,17 @@ namespace garmeLin
             // so "1.0" is newer than "0.12.0". A missing part, or one that fails to parse, counts as 0.
             HttpHelper.GetRequest<CompareVersionsJson>(AppConst.Post_ComVersion, (CompareVersionsJson json) =>
             {
-                int webGuid = 0;
-                int curGuid = 0;
+                int webVersion = 0;
+                int curVersion = 0;
                 string[] webParts = json.data.limitVersion.Split('.');
                 string[] curParts = Application.version.Split('.');
-                for (int i = 0; webGuid == curGuid && i < Math.Max(webParts.Length, curParts.Length); i++)
+                for (int i = 0; webVersion == curVersion && i < Math.Max(webParts.Length, curParts.Length); i++)
                 {
-                    webGuid = curGuid = 0;
-                    if (i < webParts.Length) int.TryParse(webParts[i], out webGuid);
-                    if (i < curParts.Length) int.TryParse(curParts[i], out curGuid);
+                    webVersion = curVersion = 0;
+                    if (i < webParts.Length) int.TryParse(webParts[i], out webVersion);
+                    if (i < curParts.Length) int.TryParse(curParts[i], out curVersion);
                 }
-                if (curGuid < webGuid)
+                if (curVersion < webVersion)
                 {
                     MonoSingleton<UIManager>.Instance.ShowTips("当前版本过低，请更新最新版本", -1f);
                     // Delayed by one second so the tip is visible before the download page opens.
@@ -167,10 +167,10 @@ namespace garmeLin
                                                 byte[] data = new byte[1024];
                                                 while (true)
                                                 {
-                                                    int self = unzipStream.Read(data, 0, data.Length);
-                                                    if (self > 0)
+                                                    int count = unzipStream.Read(data, 0, data.Length);
+                                                    if (count > 0)
                                                     {
-                                                        streamWriter.Write(data, 0, self);
+                                                        streamWriter.Write(data, 0, count);
                                                     }
                                                     else
                                                     {

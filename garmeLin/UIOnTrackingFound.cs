@@ -161,7 +161,7 @@ namespace garmeLin
                 CollectionImg.OnReplaceSelectImage();
             }
 
-            RectTransform anchor2 = RecoveryBtn.GetComponent<RectTransform>();
+            RectTransform recoveryRect = RecoveryBtn.GetComponent<RectTransform>();
             Vector2 v = Vector2.one;
             // When everything is loaded, the close button shows and the recovery button anchors
             // top-centre (0.5, 1). Otherwise it uses (1, 1), the top-right corner. Either way it
@@ -177,10 +177,10 @@ namespace garmeLin
                 CloseTrackableBtn.gameObject.SetActive(false);
                 ObjPattern.gameObject.SetActive(true);
             }
-            anchor2.pivot = v;
-            anchor2.anchorMin = v;
-            anchor2.anchorMax = v;
-            anchor2.anchoredPosition = new Vector2(0, -20);
+            recoveryRect.pivot = v;
+            recoveryRect.anchorMin = v;
+            recoveryRect.anchorMax = v;
+            recoveryRect.anchoredPosition = new Vector2(0, -20);
         }
 
         protected override void RegisterUIEvent()

@@ -36,7 +36,7 @@ namespace garmeLin
         private RawImage m_BlurImg;
 
         private System.Collections.Generic.List<DotElem> m_DotElems = new System.Collections.Generic.List<DotElem>();
-        private int TemCount;
+        private int BannerCount;
 
         private bool isCache;
 
@@ -49,9 +49,9 @@ namespace garmeLin
             if (uiData != null && uiData.Length > 0)
             {
                 jsonClass = (PostProjectList.BannerInfoJson)uiData[0];
-                // TemCount is the number of banners and is the modulus that maps the endless
+                // BannerCount is the number of banners and is the modulus that maps the endless
                 // list's indices back onto the data.
-                TemCount = jsonClass.data.Length;
+                BannerCount = jsonClass.data.Length;
                 InitDots();
                 m_LoopListView.mOnEndDragAction = OnEndDrag;
                 m_LoopListView.mOnSnapNearestChanged = OnSnapNearestChanged;
@@ -59,7 +59,7 @@ namespace garmeLin
                 // directions.
                 m_LoopListView.InitListView(-1, OnGetItemByIndex);
                 // With a single banner, horizontal dragging is turned off.
-                if (TemCount == 1)
+                if (BannerCount == 1)
                 {
                     m_LoopListView.ScrollRect.horizontal = false;
                 }
@@ -80,13 +80,13 @@ namespace garmeLin
                     HttpHelper.GetRequest<PostProjectList.BannerInfoJson>(AppConst.Post_BannerInfo, (_jsonClass) =>
                     {
                         jsonClass = _jsonClass;
-                        TemCount = _jsonClass.data.Length;
+                        BannerCount = _jsonClass.data.Length;
                         InitDots();
                         PlayerPrefs.SetString("PlayerKeysBannerList", _jsonClass.ToJson());
                         m_LoopListView.mOnEndDragAction = OnEndDrag;
                         m_LoopListView.mOnSnapNearestChanged = OnSnapNearestChanged;
                         m_LoopListView.InitListView(-1, OnGetItemByIndex);
-                        if (TemCount == 1)
+                        if (BannerCount == 1)
                         {
                             m_LoopListView.ScrollRect.horizontal = false;
                         }
@@ -103,7 +103,7 @@ namespace garmeLin
             // The first child is the template dot. A clone is appended for each banner and the
             // template is hidden.
             Transform tr = m_TrDotElem.GetChild(0);
-            for (int i = 0; i < TemCount; i++)
+            for (int i = 0; i < BannerCount; i++)
             {
                 var m_dotTr = GameObject.Instantiate(tr, m_TrDotElem);
                 DotElem dotElem = new DotElem();
@@ -204,10 +204,10 @@ namespace garmeLin
         {
             int index = m_LoopListView.CurSnapNearestItemIndex;
             var count = m_DotElems.Count;
-            int totalCount = TemCount;
+            int totalCount = BannerCount;
             int itemIndex;
             var realIndex = Mathf.Abs(index) % totalCount;
-            // Maps any index to 0..TemCount-1. With 3 banners, index -1 gives realIndex 1 and so
+            // Maps any index to 0..BannerCount-1. With 3 banners, index -1 gives realIndex 1 and so
             // item 2; index -3 gives 0.
             itemIndex = realIndex == 0 ? 0 : index >= 0 ? realIndex : totalCount - realIndex;
             for (int i = 0; i < count; i++)
@@ -240,16 +240,16 @@ namespace garmeLin
         LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)
         {
             // With no banners the carousel stays empty.
-            if (TemCount == 0)
+            if (BannerCount == 0)
             {
                 return null;
             }
             int itemIndex;
-            var realIndex = Mathf.Abs(index) % TemCount;
-            itemIndex = realIndex == 0 ? 0 : index >= 0 ? realIndex : TemCount - realIndex;
+            var realIndex = Mathf.Abs(index) % BannerCount;
+            itemIndex = realIndex == 0 ? 0 : index >= 0 ? realIndex : BannerCount - realIndex;
             LoopListViewItem2 item = listView.NewListViewItem("Item");
             // With one banner, only index 0 is shown; the wrapped copies are hidden.
-            if (TemCount == 1 && index != 0)
+            if (BannerCount == 1 && index != 0)
             {
                 item.gameObject.SetActive(false);
                 return item;

@@ -78,16 +78,16 @@ namespace garmeLin
             SubProjectItem tItem = item.GetComponent<SubProjectItem>();
 
             // Row n holds sub-projects 2n and 2n+1; e.g. row 2 shows items 4 and 5.
-            int _index = index * 2;
-            int _index2 = _index + 1;
+            int leftIndex = index * 2;
+            int rightIndex = leftIndex + 1;
 
-            PostProjectList.SubInfoArray leftInfo = m_homeProjectList.subInfo[_index];
+            PostProjectList.SubInfoArray leftInfo = m_homeProjectList.subInfo[leftIndex];
 
             // The right slot is filled only if index 2n+1 exists; otherwise the row gets null on
             // the right.
-            if (_index2 + 1 <= m_homeProjectList.subInfo.Count)
+            if (rightIndex + 1 <= m_homeProjectList.subInfo.Count)
             {
-                tItem.InitItem(leftInfo, m_homeProjectList.subInfo[_index2], index);
+                tItem.InitItem(leftInfo, m_homeProjectList.subInfo[rightIndex], index);
             }
             else
             {
