@@ -29,7 +29,7 @@ namespace garmeLin
         {
             // The root is created in Awake so Root exists before any panel is opened and survives
             // scene loads.
-            Root = Instantiate(Resources.Load<GameObject>("Prefabs/UI/UIRoot")).AddComponent<UIRoot>().Name("UIRoot");
+            Root = Instantiate(Resources.Load<GameObject>(UIPath + "UIRoot")).AddComponent<UIRoot>().Name("UIRoot");
             DontDestroyOnLoad(Root);
         }
 
