@@ -87,8 +87,7 @@ namespace garmeLin
 		[Conditional("APP_DEBUG")]
 		public static void IClass<T>(T content)
 		{
-			string result = ClassMessage<T>(content);
-			IC(result);
+			IC(ClassMessage<T>(content));
 		}
 
 		static string ClassMessage<T>(T content)
@@ -133,14 +132,12 @@ namespace garmeLin
 			// Only direct System.Enum subclasses get the enum colour.
 			if (type.BaseType == typeof(System.Enum))
 			{
-				var finalNames = string.Format("<color=#B8D7A3>{0}</color>", type.Name);
-				return finalNames;
+				return string.Format("<color=#B8D7A3>{0}</color>", type.Name);
 			}
 
 			string value = "";
 
-			var names = type.Name;
-			switch (names)
+			switch (type.Name)
 			{
 				case "Single":
 					value = string.Format("<color=#569CD6>float</color>");
